@@ -215,7 +215,7 @@ public class manager_game : MonoBehaviour
 
                 if (isRace)
                 {
-                    if (statLap < statLapMax) menuManager.NewMessage("LAP " + statLap, 2f);
+                    if (statLap + 1 < statLapMax) menuManager.NewMessage("LAP " + (statLap + 1), 2f);
                     else menuManager.NewMessage("FINAL LAP", 2f);
                 }
                 else
