@@ -105,7 +105,7 @@ public class CarController : MonoBehaviour
                         // Touching down early ends the jump, and the craft is placed 0.5 above the
                         // hit point.
                         jumpTime = 1f;
-                        jDir.y = jHit.point.y + 0.5f;
+                        jumpStart = jHit.point.y + 0.5f;
                     }
 
                     if (Physics.Raycast(transform.position, Vector3.down, out jHit, 2f))
@@ -256,6 +256,8 @@ public class CarController : MonoBehaviour
     {
         camPos = new Vector3(0f,5f,-4.6f);
         camRot = 26f;
+        jumpSafePos = transform.position;
+        jumpSafeRot = transform.eulerAngles;
     }
 
     public void Res()
@@ -265,11 +267,14 @@ public class CarController : MonoBehaviour
         smoothVelocity = Vector3.zero;
 
         isJump = false;
+        jumpTime = 0f;
 
         rigidBody.velocity = Vector3.zero;
         // Resets to the world origin, not to the last checkpoint.
         transform.position = new Vector3(0f,0.5f,0f);
         transform.rotation = Quaternion.identity;
+
+        GetComponent<Collider>().isTrigger = false;
     }
 
     public void Kill()
@@ -282,7 +287,7 @@ public class CarController : MonoBehaviour
         jumpTime = 0f;
 
         rigidBody.velocity = Vector3.zero;
-        // Puts the craft back at the spot saved at the last takeoff.
+        // Puts the craft back at the spot saved at the last takeoff, or at its start before any.
         transform.position = jumpSafePos;
         transform.eulerAngles = jumpSafeRot;
 

@@ -9,8 +9,8 @@ using UnityEngine;
 public class manager_game : MonoBehaviour
 {
     public string gameState;
-    public bool isInit, isRace, isRaceStarted, isLap;
-    public float timerState;
+    public bool isInit, isInitLast, isRace, isRaceStarted, isLap;
+    public float timerState, timerStateLast;
     public string gameStateNext, gameStateLast;
 
     public float statTimeRace, statTimeLap, statSpeedMax;
@@ -183,10 +183,13 @@ public class manager_game : MonoBehaviour
         if(isPause)
         {
             // Setting timeScale to 0 freezes deltaTime-based timers and physics; the previous
-            // state is kept so resuming can restore it.
+            // state, its timer and whether it was set up are kept so resuming can restore them.
             Time.timeScale = 0f;
             gameStateLast = gameState;
+            isInitLast = isInit;
+            timerStateLast = timerState;
             gameState = "paused";
+            isInit = false;
 
             playerCar.GetComponent<CarController>().isPaused = true;
         }
@@ -194,11 +197,11 @@ public class manager_game : MonoBehaviour
         {
             Time.timeScale = 1f;
             gameState = gameStateLast;
+            isInit = isInitLast;
+            timerState = timerStateLast;
 
             playerCar.GetComponent<CarController>().isPaused = false;
         }
-
-        isInit = false;
     }
 
     public void CheckPoint(int id)

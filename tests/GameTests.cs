@@ -116,6 +116,14 @@ public class GameTests
         Assert.True(jumped);
         Assert.True(top > 4f);
         Assert.Equal(0.5f, car.transform.position.y);
+
+        // R in the air ends the jump: solid again and the camera back in place.
+        Run(1, "R");
+        for (int i = 0; i < 400 && !(car.isJump && car.jumpTime > 0.6f); i++) Run(1, "Thrust=1");
+        Run(1, "R");
+        Run(1);
+        Assert.False(car.GetComponent<Collider>().isTrigger);
+        Assert.Equal(0f, car.followCamera.transform.localPosition.y);
     }
 
     [Fact]
@@ -204,11 +212,19 @@ public class GameTests
         Load(1);
         Run(60);
         Run(1, "Pause");
-        Run(70);
         Assert.Equal(1f, Time.timeScale);
+
+        // The older HudController pauses in any state; resuming doesn't set the state up again.
+        manager_game game = Program.Find<manager_game>();
+        game.PauseGame(true);
+        Run(20);
+        Assert.Equal("paused", game.gameState);
+        game.PauseGame(false);
+        Run(70);
+        Assert.Equal(new[] { false, false, true }, game.cams.Select(c => c.activeSelf));
         CarController car = Program.Find<CarController>();
         manager_menu menu = Program.Find<manager_menu>();
-        Run(20, "Thrust=1");
+        Run(60, "Thrust=1");
         Run(1, "Pause");
         Run(1);
         Vector3 at = car.transform.position;
@@ -220,6 +236,7 @@ public class GameTests
         Run(1, "Thrust=1");
         Run(1, "Thrust=1");
         Assert.False(menu.menuPause.activeSelf);
+        Assert.Equal("", menu.hudMsg[0].text);
         Assert.True(car.transform.position.z > at.z);
         Run(50);
         Run(1, "Pause");
