@@ -74,9 +74,7 @@ public class CarController : MonoBehaviour
             // smoothInput.x is applied as degrees per physics step, so turn rate depends on the
             // fixed timestep.
             transform.Rotate(0f, smoothInput.x, 0f, Space.Self);
-            float mul = 1f;
-
-            AccelerateTowards(rigidBody, transform.forward * smoothInput.z * power*mul, maxVel*mul);            
+            AccelerateTowards(rigidBody, transform.forward * smoothInput.z * power, maxVel);
 
             // rotating the body
             body.localEulerAngles = new Vector3(0f, slide.x * 2f, smoothInput.x * Mathf.Lerp(-4f,-16f,totalVel) + -20f * slide.x);
@@ -88,10 +86,10 @@ public class CarController : MonoBehaviour
                 // second at rest, 0.5 at top speed), so they stay in the air longer.
                 jumpTime += Mathf.Lerp(1.5f,0.5f,totalVel) * Time.deltaTime;
 
-                Vector3 jDir = new Vector3(transform.position.x,jumpStart,transform.position.z);
+                Vector3 jPos = new Vector3(transform.position.x,jumpStart,transform.position.z);
                 // Half a sine wave: height peaks at jumpTop when jumpTime is 0.5 and falls back to
                 // the takeoff height at 1.
-                jDir.y += jumpTop * Mathf.Sin(jumpTime * Mathf.PI);
+                jPos.y += jumpTop * Mathf.Sin(jumpTime * Mathf.PI);
 
                 // Landing and kill checks only happen on the way down.
                 if(jumpTime > 0.5f)
@@ -120,7 +118,7 @@ public class CarController : MonoBehaviour
 
                 if (jumpTime >= 1f)
                 {
-                    jDir.y = jumpStart;
+                    jPos.y = jumpStart;
                     jumpTime = 0f;
                     isJump = false;
 
@@ -132,7 +130,7 @@ public class CarController : MonoBehaviour
 
                 // Position is written directly each step, overriding the rigidbody's vertical
                 // motion for the whole jump.
-                transform.position = jDir;                
+                transform.position = jPos;
             } else 
             {
                 RaycastHit killHit;
