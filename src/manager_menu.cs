@@ -159,27 +159,22 @@ public class manager_menu : MonoBehaviour
 
     public string ConvertTime(float tm)
     {
-        float hrs = 0f;
-        float min = 0f;
-        float sec = 0f;
+        // Gives minutes:seconds:hundredths; for example 75.456 gives "01:15:45".
+        float min = Mathf.Floor(tm / 60f);
+        float sec = Mathf.Floor(tm - min * 60f);
+        float hundredths = tm - (min * 60f + sec);
 
-        // Despite the names this gives minutes:seconds:hundredths; for example 75.456 gives
-        // "01:15:45".
-        hrs = Mathf.Floor(tm / 60f);
-        min = Mathf.Floor((tm - (hrs * 60f)));
-        sec = tm - ((hrs * 60f) + min);
+        hundredths = Mathf.Floor(hundredths * 100f);
 
-        sec = Mathf.Floor(sec * 100f);
+        string minTx = min.ToString();
+        if (min < 10f) minTx = "0" + min.ToString();
 
-        string hTx = hrs.ToString();
-        if (hrs < 10f) hTx = "0" + hrs.ToString();
+        string secTx = sec.ToString();
+        if (sec < 10f) secTx = "0" + sec.ToString();
 
-        string mTx = min.ToString();
-        if (min < 10f) mTx = "0" + min.ToString();
+        string hundredthsTx = hundredths.ToString();
+        if (hundredths < 10f) hundredthsTx = "0" + hundredths.ToString();
 
-        string sTx = sec.ToString();
-        if (sec < 10f) sTx = "0" + sec.ToString();
-
-        return hTx + ":" + mTx + ":" + sTx;
+        return minTx + ":" + secTx + ":" + hundredthsTx;
     }
 }
