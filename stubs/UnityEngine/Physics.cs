@@ -62,7 +62,8 @@ namespace UnityEngine
             foreach (Collider c in Object.FindObjectsOfType<Collider>().Where(c => (layerMask & 1 << c.gameObject.layer) != 0))
             {
                 Vector3 low = c.transform.position - c.size * 0.5f, high = low + c.size;
-                float enter = 0f, exit = nearest, inside = 0;
+                float enter = 0f, exit = nearest;
+                int inside = 0;
                 for (int i = 0; i < 3; i++)
                 {
                     if (origin[i] > low[i] && origin[i] < high[i]) inside++;
